@@ -171,9 +171,9 @@ namespace GPSDOcalc
                         while (Fgps > 2000L * n3)
                         {
                             double Fgpsx_n3;
-                            // Fgps and n3 are both long, so the quotient is truncated before it
-                            // becomes a double. With Fgps=7 and n3=2 it gives 3.0, not 3.5.
-                            Fgpsx_n3 = Fgps / n3;
+                            // Fgps and n3 are both long, so they are divided as doubles to keep
+                            // the real quotient. With Fgps=7 and n3=2 it gives 3.5.
+                            Fgpsx_n3 = (double)Fgps / n3;
                             if (Fgpsx_n3 < 2000.0 || Fgpsx_n3 > 2000000.0)
                             {
                                 break;

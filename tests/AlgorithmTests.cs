@@ -51,6 +51,7 @@ namespace GPSDOcalc.Tests
 
         [Theory]
         [InlineData(10000000)]
+        [InlineData(1000.5)]
         public void Algorithm2SolvesRealSetting(double lcm)
         {
             AssertRealSetting(Run(lcm, true), lcm);
