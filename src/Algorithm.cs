@@ -37,7 +37,7 @@ namespace GPSDOcalc
         /// The search runs only while this holds ALG_RUNNING (0). Another thread may set it to
         /// ALG_ABORT to stop the loops.
         /// </summary>
-        public int state;//Running- 0, Solved- 1, Failed- 2, Abort- 3
+        public volatile int state;//Running- 0, Solved- 1, Failed- 2, Abort- 3
 
         public Algorithm(double LCM)
         {
