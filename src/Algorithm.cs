@@ -60,8 +60,8 @@ namespace GPSDOcalc
                     // below is an integer frequency.
                     if ((Math.Abs(lcm * n3 - Math.Round(lcm * n3)) < 1E-08))
                     {
-                        long minVco;
-                        long maxVco;
+                        long minMult;
+                        long maxMult;
                         long FgpsLimit;
                         long n2Limit;
                         // For lcm=1000, n2Limit is 2000 and FgpsLimit is ceil(2.0), which is 2.
@@ -69,15 +69,15 @@ namespace GPSDOcalc
                         FgpsLimit = (Int64)Math.Ceiling(2000.0 / lcm);
                         for (n1hs = 11; n1hs >= 4; n1hs--)
                         {
-                            // For lcm=1E+06 and n1hs=11, maxVco=floor(5.67E+09/1.1E+07)=515 and
-                            // minVco=ceil(4.85E+09/1.1E+07)=441.
-                            maxVco = (long)(vcomax1 / lcm / n1hs);
-                            minVco = (long)Math.Ceiling(vcomin1 / lcm / n1hs);
+                            // For lcm=1E+06 and n1hs=11, maxMult=floor(5.67E+09/1.1E+07)=515 and
+                            // minMult=ceil(4.85E+09/1.1E+07)=441.
+                            maxMult = (long)(vcomax1 / lcm / n1hs);
+                            minMult = (long)Math.Ceiling(vcomin1 / lcm / n1hs);
                             // This skips any n1hs for which no whole multiplier keeps the VCO
                             // inside vcomin1..vcomax1.
-                            if (((lcm * n1hs) * minVco <= vcomax1) && ((lcm * n1hs) * maxVco >= vcomin1))
+                            if (((lcm * n1hs) * minMult <= vcomax1) && ((lcm * n1hs) * maxMult >= vcomin1))
                             {
-                                for (f = maxVco; f >= minVco; f--)
+                                for (f = maxMult; f >= minMult; f--)
                                 {
                                     // When f exceeds n2Limit, n2ls becomes an even value that
                                     // brings n2val down toward n2Limit. For example, with f=5000
@@ -96,9 +96,9 @@ namespace GPSDOcalc
                                     if (n2val >= FgpsLimit && n2val <= n2Limit)
                                     {
                                         // f is rounded down to a multiple of n2ls, so it can fall
-                                        // below minVco. That is why it is checked again.
+                                        // below minMult. That is why it is checked again.
                                         f = n2val * (Int64)n2ls;
-                                        if (f >= minVco && f <= maxVco)
+                                        if (f >= minMult && f <= maxMult)
                                         {
                                             Fgps = (long)Math.Round(lcm * n3 * n2val);
                                             n2hs = n1hs;
